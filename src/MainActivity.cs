@@ -234,6 +234,7 @@ namespace AndroidPD
 
         private void GoToMatches(Guid ID)
         {
+            this.ID = ID;
             IDs.Add(ID.ToString());
 
             Intent myIntent = new Intent(this, typeof(MatchList));

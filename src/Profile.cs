@@ -397,7 +397,6 @@ namespace AndroidPD
                     // Open text.
                     IsInfoOpened = true;
                     helper.AddCredits( ThisPersoon, -1 );
-                    ThisPersoon.Credits -= 1;
 
                     Toast.MakeText(this, "Credits left = " + ThisPersoon.Credits.ToString() ,
                     ToastLength.Short).Show();

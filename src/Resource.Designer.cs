@@ -377,6 +377,8 @@ namespace AndroidPD {
             
             public const int AfstandText = 2131230751;
             
+            public const int AfstandtextView = 2131230897;
+            
             public const int ChatAddButton = 2131230747;
             
             public const int ChatButton = 2131230874;
@@ -393,6 +395,8 @@ namespace AndroidPD {
             
             public const int GeaardheidText = 2131230873;
             
+            public const int Geaardheidtext = 2131230898;
+            
             public const int GeslachtText = 2131230752;
             
             public const int GoToChatButton = 2131230753;
@@ -406,6 +410,8 @@ namespace AndroidPD {
             public const int InfoText = 2131230879;
             
             public const int LeeftijdText = 2131230750;
+            
+            public const int LeeftijdtextView = 2131230899;
             
             public const int LinMain = 2131230869;
             
@@ -448,6 +454,8 @@ namespace AndroidPD {
             public const int UploadPhotoButton = 2131230746;
             
             public const int UserNameText = 2131230749;
+            
+            public const int UserNametextView = 2131230900;
             
             public const int action0 = 2131230851;
             
@@ -517,11 +525,21 @@ namespace AndroidPD {
             
             public const int btnSave = 2131230846;
             
+            public const int buttonEnterPin = 2131230901;
+            
+            public const int buttonEnterPinOK = 2131230902;
+            
+            public const int buttonMainRegister = 2131230903;
+            
             public const int cancel_action = 2131230852;
+            
+            public const int chat = 2131230904;
             
             public const int chronometer = 2131230860;
             
             public const int dark = 2131230734;
+            
+            public const int delete = 2131230905;
             
             public const int end_padder = 2131230867;
             
@@ -547,6 +565,8 @@ namespace AndroidPD {
             
             public const int imageMain = 2131230775;
             
+            public const int imagePerson = 2131230906;
+            
             public const int imageView = 2131230748;
             
             public const int info = 2131230861;
@@ -556,6 +576,8 @@ namespace AndroidPD {
             public const int item_touch_helper_previous_elevation = 2131230720;
             
             public const int light = 2131230735;
+            
+            public const int like = 2131230907;
             
             public const int linLocDel = 2131230888;
             
@@ -603,7 +625,13 @@ namespace AndroidPD {
             
             public const int photoOther = 2131230742;
             
+            public const int photos = 2131230908;
+            
             public const int pickDatum = 2131230824;
+            
+            public const int profiel = 2131230909;
+            
+            public const int progressBarProfile = 2131230910;
             
             public const int radioAge = 2131230831;
             
@@ -666,6 +694,10 @@ namespace AndroidPD {
             public const int status_bar_latest_event_content = 2131230853;
             
             public const int tag_transition_group = 2131230723;
+            
+            public const int texLoginPIN = 2131230911;
+            
+            public const int texLoginUserName = 2131230912;
             
             public const int text = 2131230724;
             
@@ -851,6 +883,10 @@ namespace AndroidPD {
             
             public const int MainColor = 2130968606;
             
+            public const int NotEnoughCredits = 2130968653;
+            
+            public const int add_favoriet = 2130968654;
+            
             public const int app_name = 2130968604;
             
             public const int btnBuyCredits = 2130968648;
@@ -905,6 +941,8 @@ namespace AndroidPD {
             
             public const int default_web_client_id = 2130968578;
             
+            public const int enterusername = 2130968655;
+            
             public const int errorProfile = 2130968651;
             
             public const int fcm_fallback_notification_channel_label = 2130968603;
@@ -944,6 +982,8 @@ namespace AndroidPD {
             public const int mainRegister = 2130968610;
             
             public const int mainWelcome = 2130968614;
+            
+            public const int minpin = 2130968656;
             
             public const int needCreditsChat = 2130968626;
             
@@ -996,6 +1036,8 @@ namespace AndroidPD {
             public const int txtSettings = 2130968641;
             
             public const int txtUsername = 2130968642;
+            
+            public const int wrongusernamePIN = 2130968657;
             
             static String() {
                 global::Android.Runtime.ResourceIdManager.UpdateIdValues();
