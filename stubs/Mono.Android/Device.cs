@@ -217,15 +217,23 @@ namespace Android.App
 
             internal void RunUntilIdle()
             {
+                SynchronizationContext caller = Current;
                 Thread = Thread.CurrentThread;
                 SetSynchronizationContext(this);
-                while (queue.Count > 0 || Volatile.Read(ref pending) > 0)
+                try
                 {
-                    if (!queue.TryTake(out var work, 10000))
+                    while (queue.Count > 0 || Volatile.Read(ref pending) > 0)
                     {
-                        throw new TimeoutException("the device did not get idle");
+                        if (!queue.TryTake(out var work, 10000))
+                        {
+                            throw new TimeoutException("the device did not get idle");
+                        }
+                        work.Callback(work.State);
                     }
-                    work.Callback(work.State);
+                }
+                finally
+                {
+                    SetSynchronizationContext(caller);
                 }
             }
         }
