@@ -299,9 +299,10 @@ namespace AndroidPD
 
         public async Task<Bitmap> GetBitmapThump(string UserName)
         {
+            Bitmap bitmap = null;
             return await Task.Factory.StartNew(() =>
             {
-                fotoItem = client.GetThumb(UserName);
+                FotoItem fotoItem = client.GetThumb(UserName);
                 if (fotoItem.Width != 0)
                 {
                     bitmap = BytesToBitmap(fotoItem);
@@ -316,9 +317,10 @@ namespace AndroidPD
 
         public async Task<Bitmap> GetBitmapPhoto(string ID)
         {
+            Bitmap bitmap = null;
             return await Task.Factory.StartNew(() =>
             {
-                fotoItem = client.GetPasPhotoData(ID);
+                FotoItem fotoItem = client.GetPasPhotoData(ID);
                 if (fotoItem.Width != 0)
                 {
                     bitmap = BytesToBitmap(fotoItem);
@@ -329,9 +331,10 @@ namespace AndroidPD
 
         public async Task<Bitmap> GetChatPhoto(string ID)
         {
+            Bitmap bitmap = null;
             return await Task.Factory.StartNew(() =>
             {
-                fotoItem = client.GetChatPhotoData(ID);
+                FotoItem fotoItem = client.GetChatPhotoData(ID);
                 if (fotoItem.Width != 0)
                 {
                     bitmap = BytesToBitmap(fotoItem);

@@ -130,7 +130,7 @@ namespace AndroidPD
             {
                 if (Guid.TryParse(Value, out GuidValue))
                 {
-                    if (helper.GetPersoonByID(GuidValue) != null)
+                    if (ID == Guid.Empty && helper.GetPersoonByID(GuidValue) != null)
                     {
                         GoToMatches(GuidValue);
                     }
@@ -140,7 +140,7 @@ namespace AndroidPD
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if (data.HasExtra("customParam"))
+            if (data != null && data.HasExtra("customParam"))
             {
                 string packageName = data.GetStringExtra("customParam");
                 if (!String.IsNullOrEmpty(packageName))
@@ -156,7 +156,9 @@ namespace AndroidPD
                         userNameOther = packageNameArray[1];
                     }
 
-                    string userNameFrom = helper.GetPersoonByID(ID).UserName;
+                    string userNameFrom = helper.GetPersoonByID(ID)?.UserName;
+                    if (userNameFrom == null)
+                        return;
 
                     if ((command == "Profile") || (command == "Mail") || (command == "Favorite"))
                     {
@@ -235,6 +237,7 @@ namespace AndroidPD
         private void GoToMatches(Guid ID)
         {
             this.ID = ID;
+            IDs.Clear();
             IDs.Add(ID.ToString());
 
             Intent myIntent = new Intent(this, typeof(MatchList));

@@ -1,6 +1,6 @@
 // Stand-in for the phone: starts the app's MainLauncher activity on the stand-in device (stubs/Mono.Android/Device.cs),
 // prints the screen, then takes one command a line from standard input and prints the screen again:
-//   type <id> <text> | tap <id or shown text> | back | dialog <button text> | result <key>=<value> | notify <Activity> <key>=<value> | quit
+//   type <id> <text> | tap <id or shown text> | back | dialog <button text> | result [<key>=<value>] | notify <Activity> <key>=<value> | quit
 using System;
 using System.Linq;
 using Android.App;
@@ -35,7 +35,7 @@ static class Program
                     case "dialog":
                         return Device.PressDialog(rest);
                     case "result":
-                        Device.Result(pair[0], pair.Length > 1 ? pair[1] : "");
+                        Device.Result(rest == "" ? null : pair[0], pair.Length > 1 ? pair[1] : "");
                         return null;
                     case "notify":
                         string[] notify = rest.Split(' ', 2);
@@ -43,7 +43,7 @@ static class Program
                         Device.Notify(notify[0], extra[0], extra.Length > 1 ? extra[1] : "");
                         return null;
                     default:
-                        return "commands: type <id> <text>, tap <id or text>, back, dialog <button>, result <key>=<value>, notify <Activity> <key>=<value>, quit";
+                        return "commands: type <id> <text>, tap <id or text>, back, dialog <button>, result [<key>=<value>], notify <Activity> <key>=<value>, quit";
                 }
             });
         }

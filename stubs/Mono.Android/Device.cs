@@ -95,11 +95,11 @@ namespace Android.App
             return null;
         }
 
-        // The top activity finishes with a result holding that string extra.
+        // The top activity finishes with a result holding that string extra, or cancelled with no intent when key is null.
         public static void Result(string key, string value)
         {
-            Intent data = new Intent().PutExtra(key, value);
-            Run(() => Finish(Top, data));
+            Intent data = key == null ? null : new Intent().PutExtra(key, value);
+            Run(() => Finish(Top, data, true));
         }
 
         // That activity of the app starts with that string extra, as from a notification.
@@ -161,7 +161,7 @@ namespace Android.App
             activity.OnResume();
         }
 
-        internal static void Finish(Activity activity, Intent result)
+        internal static void Finish(Activity activity, Intent result, bool withResult = false)
         {
             if (!Stack.Remove(activity))
             {
@@ -169,9 +169,9 @@ namespace Android.App
             }
             Log.Add("finished " + activity.GetType().Name);
             Activity top = Top;
-            if (top != null && result != null)
+            if (top != null && withResult)
             {
-                top.OnActivityResult(0, Android.App.Result.Ok, result);
+                top.OnActivityResult(0, result == null ? Android.App.Result.Canceled : Android.App.Result.Ok, result);
             }
             top?.OnResume();
         }

@@ -100,6 +100,16 @@ namespace AndroidPD.Tests
         }
 
         [Fact]
+        public async Task EachPhotoCallGivesItsOwnMembersPhotoOrNone()
+        {
+            Assert.Equal(2, (await helper.GetBitmapPhoto(Anna)).Width);
+            Assert.Null(await helper.GetBitmapPhoto(Bob));
+
+            Bitmap[] photos = await Task.WhenAll(Enumerable.Range(0, 100).Select(i => helper.GetBitmapPhoto(i % 2 == 0 ? Anna : Carol)));
+            Assert.Equal(Enumerable.Range(0, 100).Select(i => 2 - i % 2), photos.Select(p => p.Width));
+        }
+
+        [Fact]
         public void AddCreditsAddsAndStopsAtZeroWithoutTheService()
         {
             Persoon bob = helper.GetPersoonByID(new Guid(Bob));

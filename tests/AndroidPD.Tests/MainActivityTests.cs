@@ -48,7 +48,13 @@ namespace AndroidPD.Tests
 
             Assert.Equal(Anna, helper.GetStringFromKey("ID"));
             Assert.IsType<MatchList>(Device.Top);
-            Assert.Equal(Anna, Device.Top.Intent.Extras.GetStringArrayList("I_Ds").Last());
+            Assert.Equal(Anna, Device.Top.Intent.Extras.GetStringArrayList("I_Ds").Single());
+
+            Device.Back();
+            Type("texLoginUserName", "carol");
+            Type("texLoginPIN", "3333");
+            Tap("buttonEnterPinOK");
+            Assert.Equal(Carol, Device.Top.Intent.Extras.GetStringArrayList("I_Ds").Single());
         }
 
         [Fact]
@@ -56,7 +62,9 @@ namespace AndroidPD.Tests
         {
             helper.SaveKey("ID", Carol);
             Device.Start(typeof(MainActivity));
-            Assert.IsType<MatchList>(Device.Top);
+            Assert.Equal(new[] { "started MainActivity", "started MatchList" }, Device.Log);
+            Device.Back();
+            Assert.IsType<MainActivity>(Device.Top);
 
             helper.SaveKey("ID", Guid.NewGuid().ToString());
             Device.Start(typeof(MainActivity));
@@ -67,19 +75,27 @@ namespace AndroidPD.Tests
         [Fact]
         public void ResultOpensTheChatOrProfileOfTheMemberItNames()
         {
-            Login("AdminUser01", "1234");
+            Device.Start(typeof(MainActivity));
+            Tap("buttonMainRegister");
             Device.Result("customParam", "Mail=anna");
-            Assert.Equal(new[] { Admin, AdminAnnaChat, "AdminUser01", Anna, "anna" }, Device.Stack.OfType<Chat>().Single().Intent.Extras.GetStringArrayList("MessageHolder"));
+            Assert.IsType<MainActivity>(Device.Top);
+
+            Login("AdminUser01", "1234");
+            Device.Result(null, null);
+            Assert.IsType<MainActivity>(Device.Top);
+            Tap("buttonEnterPinOK");
+            Device.Result("customParam", "Mail=anna");
+            Assert.Equal(new[] { Admin, AdminAnnaChat, "AdminUser01", Anna, "anna" }, Assert.IsType<Chat>(Device.Top).Intent.Extras.GetStringArrayList("MessageHolder"));
 
             helper.DeleteKeyAndString("ID");
             Login("AdminUser01", "1234");
             Device.Result("customParam", "Mail=carol");
-            Assert.Equal(new[] { Admin, Guid.Empty.ToString(), "AdminUser01", Carol, "carol" }, Device.Stack.OfType<Chat>().Single().Intent.Extras.GetStringArrayList("MessageHolder"));
+            Assert.Equal(new[] { Admin, Guid.Empty.ToString(), "AdminUser01", Carol, "carol" }, Assert.IsType<Chat>(Device.Top).Intent.Extras.GetStringArrayList("MessageHolder"));
 
             helper.DeleteKeyAndString("ID");
             Login("AdminUser01", "1234");
             Device.Result("customParam", "Profile=anna");
-            Assert.Equal(new[] { Admin, Anna }, Device.Stack.OfType<Profile>().Single().Intent.Extras.GetStringArrayList("I_Ds"));
+            Assert.Equal(new[] { Admin, Anna }, Assert.IsType<Profile>(Device.Top).Intent.Extras.GetStringArrayList("I_Ds"));
         }
     }
 }
