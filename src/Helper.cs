@@ -15,13 +15,10 @@ namespace AndroidPD
     {
         internal const string ApiKey = "YOUR_API_KEY";
 
-        private Bitmap bitmap;
-        private FotoItem fotoItem;
         private Service1 client;
 
         public Helper()
         {
-            fotoItem = new FotoItem();
             client = new Service1();
         }
 
@@ -30,7 +27,7 @@ namespace AndroidPD
             try
             {
                 InetAddress addr = InetAddress.GetByName("google.com");
-                return !addr.Equals((Java.Lang.Object)"");
+                return !addr.Equals("");
             }
             catch
             {
@@ -45,7 +42,7 @@ namespace AndroidPD
             int height = btmPhoto.Height;
             int width = btmPhoto.Width;
 
-            Ratio = (double)width / (double)height;
+            Ratio = (double)width / height;
 
             if (width > 500 || height > 500)
             {
@@ -116,16 +113,16 @@ namespace AndroidPD
 
             Bitmap copyThumb = Bitmap.CreateScaledBitmap(btmPhoto, width, height, false);
 
-            byte[] dataThump = RgbValuesFromBitmap(copyThumb);
+            byte[] dataThumb = RgbValuesFromBitmap(copyThumb);
 
-            FotoItem photoThump = new FotoItem();
-            photoThump.ByteContainer = dataThump;
-            photoThump.Width = (short)copyThumb.Width;
-            photoThump.Height = (short)copyThumb.Height;
-            photoThump.HeightSpecified = true;
-            photoThump.WidthSpecified = true;
+            FotoItem photoThumb = new FotoItem();
+            photoThumb.ByteContainer = dataThumb;
+            photoThumb.Width = (short)copyThumb.Width;
+            photoThumb.Height = (short)copyThumb.Height;
+            photoThumb.HeightSpecified = true;
+            photoThumb.WidthSpecified = true;
 
-            return new FotoItem[] { photo500, photoThump };
+            return new FotoItem[] { photo500, photoThumb };
         }
 
         public Guid GetID(string UserName, string Pin)
@@ -280,8 +277,7 @@ namespace AndroidPD
         public string GetStringFromKey(string Key)
         {
             var pref = GetContextPref();
-            string result = "";
-            return pref.GetString(Key, result);
+            return pref.GetString(Key, "");
         }
 
         public void DeleteKeyAndString(string Key)
@@ -297,7 +293,7 @@ namespace AndroidPD
             return Application.Context.GetSharedPreferences("PhotoDating", FileCreationMode.Private);
         }
 
-        public async Task<Bitmap> GetBitmapThump(string UserName)
+        public async Task<Bitmap> GetBitmapThumb(string UserName)
         {
             Bitmap bitmap = null;
             return await Task.Factory.StartNew(() =>
@@ -345,29 +341,28 @@ namespace AndroidPD
 
         public Bitmap PhotoPlusToBitmap(PhotoItemPlus photo)
         {
-            Bitmap bitmap = BytesToBitmap(photo);
-            return bitmap;
+            return BytesToBitmap(photo);
         }
 
         public Bitmap BytesToBitmap(FotoItem photo)
         {
-            byte[] intArrayData = photo.ByteContainer;
-            int size = intArrayData.Length / 4;
+            byte[] byteArrayData = photo.ByteContainer;
+            int size = byteArrayData.Length / 4;
 
             int j = 0;
             for (int i=0; i< size; i++)
             {
-                byte temp = intArrayData[j];
-                intArrayData[j] = intArrayData[j + 2];
-                intArrayData[j + 2] = temp;
+                byte temp = byteArrayData[j];
+                byteArrayData[j] = byteArrayData[j + 2];
+                byteArrayData[j + 2] = temp;
 
                 j = j + 4;
             }
 
-            ByteBuffer pixelBuffer = ByteBuffer.Wrap(intArrayData);
+            ByteBuffer pixelBuffer = ByteBuffer.Wrap(byteArrayData);
             pixelBuffer.Rewind();
 
-            Bitmap bitmapHolder = Bitmap.CreateBitmap((int)photo.Width, (int)photo.Height, Bitmap.Config.Argb8888);
+            Bitmap bitmapHolder = Bitmap.CreateBitmap(photo.Width, photo.Height, Bitmap.Config.Argb8888);
             bitmapHolder.CopyPixelsFromBuffer(pixelBuffer);
 
             return bitmapHolder;
@@ -399,10 +394,10 @@ namespace AndroidPD
             for (int i = 0; i < iSize; i++)
             {
                 int iData = intArrayData[i];
-                int r = (int)Color.GetRedComponent(iData);
-                int g = (int)Color.GetGreenComponent(iData);
-                int b = (int)Color.GetBlueComponent(iData);
-                int alpha = (int)Color.GetAlphaComponent(iData);
+                int r = Color.GetRedComponent(iData);
+                int g = Color.GetGreenComponent(iData);
+                int b = Color.GetBlueComponent(iData);
+                int alpha = Color.GetAlphaComponent(iData);
                 result[i * iBytes] = (byte)b;
                 result[i * iBytes + 1] = (byte)g;
                 result[i * iBytes + 2] = (byte)r;
