@@ -142,18 +142,18 @@ namespace AndroidPD
         {
             if (data != null && data.HasExtra("customParam"))
             {
-                string packageName = data.GetStringExtra("customParam");
-                if (!String.IsNullOrEmpty(packageName))
+                string customParam = data.GetStringExtra("customParam");
+                if (!String.IsNullOrEmpty(customParam))
                 {
                     data.RemoveExtra("customParam");
 
                     string command = "";
                     string userNameOther = "";
-                    string[] packageNameArray = packageName.Split(new string[] { "=" }, StringSplitOptions.None);
-                    if (packageNameArray.Length > 1)
+                    string[] customParamArray = customParam.Split(new string[] { "=" }, StringSplitOptions.None);
+                    if (customParamArray.Length > 1)
                     {
-                        command = packageNameArray[0];
-                        userNameOther = packageNameArray[1];
+                        command = customParamArray[0];
+                        userNameOther = customParamArray[1];
                     }
 
                     string userNameFrom = helper.GetPersoonByID(ID)?.UserName;
@@ -172,8 +172,7 @@ namespace AndroidPD
                                 if (IDOther == null)
                                     return;
 
-                                Guid IDChat = new Guid();
-                                IDChat = new Guid(client.GetContactID(ID.ToString(), IDOther, Helper.ApiKey));
+                                Guid IDChat = new Guid(client.GetContactID(ID.ToString(), IDOther, Helper.ApiKey));
                                 List<string> MessageHolder = new List<string>();
                                 
                                 if (IDChat == Guid.Empty) // no contact made yet
@@ -218,9 +217,8 @@ namespace AndroidPD
                             else // profile favorite
                             {
                                 List<string> MessageHolder = new List<string>();
-                                string otherID = IDOther;
                                 MessageHolder.Add(ID.ToString());
-                                MessageHolder.Add(otherID);
+                                MessageHolder.Add(IDOther);
 
                                 Intent myIntent = new Intent(this, typeof(Profile));
                                 myIntent.PutStringArrayListExtra("I_Ds", MessageHolder);
