@@ -17,7 +17,7 @@ namespace AndroidPD
     {
         private Guid IDThis;
         private Guid IDSelected;
-        private bool bolIsFromNotifacation = false ;
+        private bool isFromNotification = false ;
         static readonly List<string> IDs = new List<string>();
         private Helper helper = new Helper();
         public AlertDialog alertDialog ;
@@ -42,7 +42,7 @@ namespace AndroidPD
 
         public override void OnBackPressed()
         {
-            if(bolIsFromNotifacation)
+            if(isFromNotification)
             {
                 // Go to Matchfragment
                 IDs.Add( IDThis.ToString());
@@ -68,7 +68,7 @@ namespace AndroidPD
 
             if(!string.IsNullOrEmpty( key ))
             {
-                bolIsFromNotifacation = true;
+                isFromNotification = true;
      
                 // Read customParam
                 string userName = "";
@@ -84,7 +84,7 @@ namespace AndroidPD
                 // Search profile fot this user
                 if( userName != "" )
                 {
-                    client = new AndroidPD.PhotoDatingServiceCloud.Service1();
+                    client = new Service1();
 
                     OtherPersonID = client.GetIDByUserNameExtern( userName, "YOUR_SERVICE_KEY");
                 }
@@ -138,11 +138,9 @@ namespace AndroidPD
             else
             {                
 
-                IList<string> tempList = Intent.Extras.GetStringArrayList("I_Ds");
-                if (tempList == null)
-                { tempList = new string[0]; }
-
-                IList<string> _IDs =  tempList;
+                IList<string> _IDs = Intent.Extras.GetStringArrayList("I_Ds");
+                if (_IDs == null)
+                { _IDs = new string[0]; }
 
                 if (_IDs == null || _IDs.Count < 2)
                 {
@@ -183,8 +181,7 @@ namespace AndroidPD
 
                 List<string> MessageHolder = new List<string>();
 
-                Guid ContactId;
-                ContactId = new Guid(client.GetContactID(ThisPersoon.Id, SelectedPersoon.Id , "YOUR_SERVICE_KEY"));
+                Guid ContactId = new Guid(client.GetContactID(ThisPersoon.Id, SelectedPersoon.Id , "YOUR_SERVICE_KEY"));
 
                 if(ContactId == Guid.Empty)
                 {
